@@ -105,6 +105,7 @@ public class SupplierTests : IDisposable
 		var results = Handler().SearchByManufacturerPartNumber(SharedMpn.ToLowerInvariant(), 1);
 		Assert.Equal(new[] { NorthwindGuid, HarborGuid, HarborGuid }, Items(results).Select(r => r.ProviderGUID));
 		Assert.Equal(new[] { "NW-RC0603-10K", "HB-10K-CT", "HB-10K-RL" }, reports.Results.Select(r => r.SupplierPartNumber));
+		Assert.Equal(1, reports.Completed);
 	}
 
 	[Fact]
@@ -175,7 +176,7 @@ public class SupplierTests : IDisposable
 		Assert.Equal(0u, handler.SearchByKeyword("0603 amplifier", 10, 0, null, null, null, 4).GetCount());
 		Assert.Empty(reports.Results);
 		Assert.Empty(reports.Errors);
-		Assert.Equal(2, reports.Completed);
+		Assert.Equal(3, reports.Completed);
 		Assert.Equal(0, reports.Statistics.GetState_RecordCount());
 	}
 

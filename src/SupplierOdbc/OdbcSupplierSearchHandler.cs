@@ -148,6 +148,7 @@ namespace SupplierOdbc
                             }
                         }
                     }
+                    ReportSearchCompleted(argHandle, true);
                     return results;
                 }
             }
