@@ -36,7 +36,7 @@ namespace SupplierOdbc
                 string supplierPartNumber;
                 // Input that does not split into exactly two pieces ends the search with
                 // completion reported and no result.
-                if (!TryParseSuplierPartNumber(argSupplierPartNumber, out providerGuid, out supplierPartNumber))
+                if (!TryParseSupplierPartNumber(argSupplierPartNumber, out providerGuid, out supplierPartNumber))
                 {
                     ReportSearchCompleted(argHandle, true);
                     return null;
@@ -44,10 +44,8 @@ namespace SupplierOdbc
                 using (var proxy = new PartCatalogClient(preferences.PartCatalogUrl))
                 {
                     List<string> opts = new List<string>(options);
-                    // The string array binds to the params object array, so its two items fill
-                    // both placeholders: a guid g yields "PartSourceGuid=g". Copying options first
-                    // leaves the shared list unchanged between calls.
-                    opts.Add(string.Format("{0}{1}", new string[] { "PartSourceGuid=", providerGuid }));
+                    // Copying options first leaves the shared list unchanged between calls.
+                    opts.Add("PartSourceGuid=" + providerGuid);
 
                     var request = new PartSearchRequest
                     {
@@ -65,7 +63,7 @@ namespace SupplierOdbc
                     {
                         ReportSearchError(errorMessage, argHandle);
                         ReportSearchCompleted(argHandle, true);
-                        return default(OdbcSourceRelationship);
+                        return null;
                     }
 
                     // Responses are matched to the requested source by guid ignoring case, so "AB"
@@ -88,17 +86,17 @@ namespace SupplierOdbc
                         // Missing manufacturer or supplier parts, like a missing matching response
                         // below, end with completion reported and null returned.
                         ReportSearchCompleted(argHandle, true);
-                        return default(OdbcSourceRelationship);
+                        return null;
                     }
                     ReportSearchCompleted(argHandle, true);
-                    return default(OdbcSourceRelationship);
+                    return null;
                 }
             }
             catch (Exception ex)
             {
                 ReportSearchError(ex.Message, argHandle);
                 ReportSearchCompleted(argHandle, true);
-                return default(OdbcSourceRelationship);
+                return null;
             }
         }
 
@@ -111,7 +109,7 @@ namespace SupplierOdbc
                     List<string> opts = new List<string>(options);
                     // Filters by a source type instead of one guid; each response then carries its
                     // own source guid, which is stored on the relationships built from it.
-                    opts.Add(string.Format("{0}{1}", new string[] { "PartSourceType=", "2" }));
+                    opts.Add("PartSourceType=2");
 
                     var request = new PartSearchRequest
                     {
@@ -141,7 +139,7 @@ namespace SupplierOdbc
                             {
                                 foreach (var part in mfgPart.SupplierParts)
                                 {
-                                    var rel = new OdbcSourceRelationship(mfgPart, part,response.PartSourceGuid);
+                                    var rel = new OdbcSourceRelationship(mfgPart, part, response.PartSourceGuid);
                                     ReportSearchResult(rel, argHandle);
                                     results.Add(rel);
                                 }
@@ -168,9 +166,9 @@ namespace SupplierOdbc
             try
             {
                 List<string> opts = new List<string>(options);
-                opts.Add(string.Format("{0}{1}", new string[] { "PartSourceType=", "2" }));
+                opts.Add("PartSourceType=2");
                 // Tick count taken before the request and later passed to the statistics report.
-                int num = System.Environment.TickCount;
+                int startTickCount = Environment.TickCount;
                 using (var proxy = new PartCatalogClient(preferences.PartCatalogUrl))
                 {
                     var request = new PartSearchRequest
@@ -219,7 +217,7 @@ namespace SupplierOdbc
 
                     // This search ends with statistics and an end-of-keyword-search report instead
                     // of a completion report.
-                    ReportSearchStatistics(stats, (uint)num, argHandle);
+                    ReportSearchStatistics(stats, (uint)startTickCount, argHandle);
                     ReportEndSearchByKeyWord(argHandle);
                     return results;
                 }
@@ -232,16 +230,16 @@ namespace SupplierOdbc
             }
         }
 
-        private bool TryParseSuplierPartNumber(string sourceNumber, out string providerSourceName, out string supplierPartNumber)
+        private bool TryParseSupplierPartNumber(string sourceNumber, out string providerGuid, out string supplierPartNumber)
         {
-            providerSourceName = string.Empty;
+            providerGuid = string.Empty;
             supplierPartNumber = string.Empty;
             // The input is split by the EDP de-escaping helper; the first of exactly two pieces is
             // taken as the part source guid and the second as the supplier part number.
             var list = EDP.Utils.DeEscapingStrings(sourceNumber).ToList();
             if (list.Count == 2)
             {
-                providerSourceName = list[0];
+                providerGuid = list[0];
                 supplierPartNumber = list[1];
                 return true;
             }
