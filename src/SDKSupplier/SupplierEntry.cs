@@ -13,8 +13,7 @@ namespace SDKSupplier
     {
         public object CreateSupplier(IClient client)
         {
-            var supplier = new OdbcSupplier("ODBC", client);
-            return supplier;
+            return new OdbcSupplier(OdbcSupplier.SupplierName, client);
         }
     }
 }

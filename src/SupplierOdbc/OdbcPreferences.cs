@@ -52,16 +52,14 @@ namespace SupplierOdbc
 		{
 			var manager = Utils.GetDXPServerManager();
 			var vault = IEDMS_DXPServerManagerHelper.GetEnterpriseVault(manager);
-			var sessionId = vault.GetSessionHandle();
-			return sessionId;
+			return vault.GetSessionHandle();
 		}
 
 		private string GetPartCatalogUrl()
 		{
 			var manager = Utils.GetDXPServerManager();
 			var vault = IEDMS_DXPServerManagerHelper.GetEnterpriseVault(manager);
-			var CatalogUrl = vault.GetCatalogURL();
-			return CatalogUrl;
+			return vault.GetCatalogURL();
 		}
 
 		/// <summary>
