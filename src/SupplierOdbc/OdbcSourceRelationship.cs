@@ -10,6 +10,7 @@ using CCO;
 using PartCatalog.Contracts.Data;
 using SCH;
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 
@@ -38,7 +39,7 @@ namespace SupplierOdbc
 
 			if (manufacturerPart.Parameters != null)
 			{
-				Parameters.AddRange(manufacturerPart.Parameters.Select(p => new System.Collections.Generic.KeyValuePair<string, string>(p.Name, p.Value)));
+				Parameters.AddRange(manufacturerPart.Parameters.Select(p => new KeyValuePair<string, string>(p.Name, p.Value)));
 			}
 
 			if (supplierPart != null)
@@ -53,13 +54,13 @@ namespace SupplierOdbc
 					// dropping trailing zeros, so 1.2500 becomes "1.25" and 0.123456 becomes
 					// "0.1235".
 					Pricing.AddRange(supplierPart.PriceItems.Select(p =>
-						new System.Collections.Generic.KeyValuePair<int, string>(p.BreakQuantity, p.Price.ToString("0.####", CultureInfo.InvariantCulture))
+						new KeyValuePair<int, string>(p.BreakQuantity, p.Price.ToString("0.####", CultureInfo.InvariantCulture))
 					));
 				}
 
 				if (supplierPart.StockItems != null)
 				{
-					Availability.AddRange(supplierPart.StockItems.Select(i => new System.Collections.Generic.KeyValuePair<string, int>(i.LocationName, Convert.ToInt32(i.Quantity))));
+					Availability.AddRange(supplierPart.StockItems.Select(i => new KeyValuePair<string, int>(i.LocationName, Convert.ToInt32(i.Quantity))));
 					// Stock on hand is the sum over all locations, e.g. 10 and 5 give 15.
 					QuantityOnHand = Availability.Select(a => a.Value).Sum();
 				}

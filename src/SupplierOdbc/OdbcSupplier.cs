@@ -10,9 +10,9 @@ using System.Net.Security;
 
 namespace SupplierOdbc
 {
-	public class OdbcSupplier : global::SCH.Supplier
+	public class OdbcSupplier : Supplier
 	{
-		public new const string  SupplierName= "ODBC";
+		public new const string SupplierName = "ODBC";
 
 		public OdbcSupplier(string sourceName, IClient client)
 			: base(sourceName)
@@ -39,9 +39,9 @@ namespace SupplierOdbc
 			return string.Empty;
 		}
 
-		protected override global::DXP.IOptionsPage GetOptionsPageImpl()
+		protected override IOptionsPage GetOptionsPageImpl()
 		{
-			return new DXP.OptionsForm();
+			return new OptionsForm();
 		}
 
 		protected override void SetState_OptionsImpl(string argValue)
